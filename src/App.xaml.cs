@@ -20,7 +20,7 @@ using DrareVia.CustomControls;
 
 using MonkeyCache.FileStore;
 using DrareVia.ViewModels;
-using static DrareVia.Constants;
+using static DrareVia.Models.Constants;
 using System.CodeDom.Compiler;
 
 namespace DrareVia
@@ -42,6 +42,8 @@ namespace DrareVia
         public App()
         {
             InitializeComponent();
+            DependencyService.Register<IMDKLDataService, DORREVIODataService>();
+            DependencyService.Register<IDataStore<Item>, MockDataStore>();
             ICollection<ResourceDictionary> mergedDictionaries = Xamarin.Forms.Application.Current.Resources.MergedDictionaries;
             if (mergedDictionaries != null)
             {

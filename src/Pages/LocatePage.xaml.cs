@@ -68,10 +68,13 @@ namespace DrareVia.Pages
 
             this._vm.RegisterSearchCallback((lat, lng) =>
             {
-                // Clearing only the dictionary leaves existing map pins in place; stores from the
-                // new search that are already shown get a second pin, and the first result becomes
-                // the selected store again.
+                // The map's pins are cleared with the dictionary, and the reset makes the next
+                // region change fetch again even near the last fetch, so each store found is
+                // pinned once and the first result becomes the selected store again.
                 this._pins.Clear();
+                this.map.CustomPins.Clear();
+                this.map.Pins.Clear();
+                this.distanceCheckReset = true;
                 this.map.MoveToRegion(MapSpan.FromCenterAndRadius(new Position(lat, lng), Distance.FromMiles(3)));
             });
         }
@@ -93,6 +96,9 @@ namespace DrareVia.Pages
             this._vm.RegisterSearchCallback((lat, lng) =>
             {
                 this._pins.Clear();
+                this.map.CustomPins.Clear();
+                this.map.Pins.Clear();
+                this.distanceCheckReset = true;
                 this.map.MoveToRegion(MapSpan.FromCenterAndRadius(new Position(lat, lng), Distance.FromMiles(3)));
             });
         }

@@ -89,7 +89,7 @@ namespace DrareVia.Pages
                 // call; the pop at the end runs whether or not the try block throws.
                 await Navigation.PushPopupAsync(new LoadingPopup(), true);
                 string usrId = await SecureStorage.GetAsync("ID");
-                string customerName = await SecureStorage.GetAsync("ID");
+                string hash = await SecureStorage.GetAsync("HASH");
                 try
                 {
                     var hondeoffCode = string.Empty;
@@ -97,7 +97,7 @@ namespace DrareVia.Pages
                     // null or empty, and later taps reuse it.
                     if (string.IsNullOrEmpty(App.Handoff))
                     {
-                        var response = await DependencyService.Get<IMDKLDataService>().PortalHandOff(usrId, customerName);
+                        var response = await DependencyService.Get<IMDKLDataService>().PortalHandOff(usrId, hash);
                         App.Handoff = hondeoffCode = response.code;
                     }
                     else

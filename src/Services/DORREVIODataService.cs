@@ -29,11 +29,15 @@ namespace DrareVia.Services
         }
 
         /// <summary>
+        /// The loyalty service's address: the DORREVIO_API setting, else the production service.
+        /// </summary>
+        static readonly string ApiRoot = (Environment.GetEnvironmentVariable("DORREVIO_API") ?? "https://prod.api.loyalty.example").TrimEnd('/');
+        /// <summary>
         /// Root for the coupon, balance, transaction, store and portal endpoints; the Mobile
         /// endpoints use the versioned base below.
         /// </summary>
-        const string ApiBase = "https://prod.api.loyalty.example/";
-        const string ApiBaseUrl = "https://prod.api.loyalty.example/v2/";
+        static readonly string ApiBase = ApiRoot + "/";
+        static readonly string ApiBaseUrl = ApiRoot + "/v2/";
         /// <summary>
         /// Performs Login to api
         /// </summary>

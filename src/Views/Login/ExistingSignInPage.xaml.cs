@@ -10,7 +10,7 @@ using DrareVia.Views.PopupPages;
 using DrareVia.Views.Register;
 using System.Net.Http.Headers;
 using DrareVia.Views.Custom;
-using DrareVia.Common;
+using Rg.Plugins.Popup.Extensions;
 
 namespace DrareVia.Views.Login
 {

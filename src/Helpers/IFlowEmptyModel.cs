@@ -1,0 +1,9 @@
+namespace DrareVia.Helpers
+{
+    /// <summary>
+    /// Marks the model of an empty-list row.
+    /// </summary>
+    public interface IFlowEmptyModel
+    {
+    }
+}
