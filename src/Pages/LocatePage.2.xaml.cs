@@ -99,7 +99,7 @@ namespace DrareVia.Pages
 			var flyoutTap = new TapGestureRecognizer();
 			flyoutTap.Tapped += TapGestureRecognizer_Tapped;
 			flyoutGrid.GestureRecognizers.Add(flyoutTap);
-			var flyoutSwipe = new SwipeGestureRecognizer();
+			var flyoutSwipe = new SwipeGestureRecognizer { Direction = SwipeDirection.Up | SwipeDirection.Down };
 			flyoutSwipe.Swiped += SwipeGestureRecognizer_Swiped;
 			flyoutGrid.GestureRecognizers.Add(flyoutSwipe);
 

@@ -40,7 +40,7 @@ public static class LoyaltyService
             if (answer.body != null)
                 await ctx.Response.WriteAsJsonAsync(answer.body, Json);
         });
-        Console.WriteLine($"[loyalty] listening on {url}");
+        app.Lifetime.ApplicationStarted.Register(() => Console.WriteLine("[loyalty] listening on " + string.Join(", ", app.Urls)));
         return app;
     }
 
