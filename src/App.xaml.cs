@@ -213,6 +213,7 @@ namespace DrareVia
                                     // Only a true VIP flag is written; a false reply leaves any
                                     // earlier stored value in place.
                                     await SecureStorage.SetAsync("VIP", responseModel.VIP.ToString());
+                                    IsVIP = true;
                                 }
 
                                 if (!string.IsNullOrEmpty(responseModel.MemberPlan))

@@ -333,12 +333,11 @@ namespace DrareVia.Services
         public async Task<BalanceModel> Balance(string emailAddress, string hash)
         {
             var client = new HttpClient();
-            // Balance is cached under this URL plus "m", a key separate from the request URL.
+            // Balance is cached under this URL plus "m" and the email, a key separate from the request URL.
             var url = ApiBase + "/balance";
-            // Unlike coupons, this cache has no invalidate flag and no try/catch, and its key
-            // ignores the email, so any account within three minutes gets the same balance.
-            if (!Barrel.Current.IsExpired(key: url + "m")) { 
-                return Barrel.Current.Get<BalanceModel>(key: url+ "m");
+            // Unlike coupons, this cache has no invalidate flag and no try/catch.
+            if (!Barrel.Current.IsExpired(key: url + "m" + emailAddress)) { 
+                return Barrel.Current.Get<BalanceModel>(key: url+ "m" + emailAddress);
             }
             var parms = new List<KeyValuePair<string, string>>();
             parms.Add(new KeyValuePair<string, string>("EmailAddress", emailAddress));
@@ -362,7 +361,7 @@ namespace DrareVia.Services
             }
             // The cache is written only after the secure storage writes succeed; if one of them
             // throws, nothing is cached.
-            Barrel.Current.Add<BalanceModel>(key: url+ "m", data: balanceModel, expireIn: TimeSpan.FromMinutes(3));
+            Barrel.Current.Add<BalanceModel>(key: url+ "m" + emailAddress, data: balanceModel, expireIn: TimeSpan.FromMinutes(3));
             return balanceModel;
         }
 	}

@@ -1,7 +1,8 @@
 // Stand-in for Xamarin.Essentials.Permissions: the location permission starts as
 // DEVICE_LOCATION_PERMISSION says (Unknown by default); a request while Unknown is answered
-// Granted, and the answer holds for the rest of the run.
+// Granted, and the answer holds for the phone's storage (DEVICE_DATA) for the rest of the run.
 using System;
+using System.Collections.Generic;
 using System.Threading.Tasks;
 
 namespace Xamarin.Essentials
@@ -30,7 +31,11 @@ namespace Xamarin.Essentials
 
         public class LocationWhenInUse : BasePermission
         {
-            internal static PermissionStatus Status { get; private set; } =
+            // Like a phone, which keeps a grant with the installed app, not with the process.
+            static readonly HashSet<string> granted = new HashSet<string>();
+
+            internal static PermissionStatus Status =>
+                granted.Contains(PhoneSettings.DataFolder) ? PermissionStatus.Granted :
                 Enum.TryParse(PhoneSettings.Get("DEVICE_LOCATION_PERMISSION"), true, out PermissionStatus status) ? status : PermissionStatus.Unknown;
 
             public override Task<PermissionStatus> CheckStatusAsync() => Task.FromResult(Status);
@@ -39,7 +44,7 @@ namespace Xamarin.Essentials
             {
                 if (Status == PermissionStatus.Unknown)
                 {
-                    Status = PermissionStatus.Granted;
+                    granted.Add(PhoneSettings.DataFolder);
                     Console.WriteLine("[permission] location while in use: Granted");
                 }
                 return Task.FromResult(Status);
