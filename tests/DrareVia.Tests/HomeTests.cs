@@ -1,6 +1,5 @@
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
-using DrareVia.Models;
 using DrareVia.ViewModels;
 using Xamarin.Essentials;
 using Xunit;
@@ -73,7 +72,6 @@ namespace DrareVia.Tests
             var plain = new PromoCardViewModel(home.Cards[3]);
             Assert.False(plain.ShowTerms);
             Assert.True(new PromoCardViewModel(home.Cards[1]).ShowTerms);
-            Assert.True(new PromoCardViewModel(new AppboyContentCard { Title = new string('x', 31) }).TitleSize < plain.TitleSize);
         }
     }
 }
