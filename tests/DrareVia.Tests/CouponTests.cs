@@ -1,5 +1,4 @@
 using System.IO;
-using System.Text.RegularExpressions;
 using Xunit;
 
 namespace DrareVia.Tests
@@ -19,7 +18,7 @@ namespace DrareVia.Tests
             Assert.Contains("[braze] GetCouponContentCards True", s.Output);
             Assert.DoesNotContain("refreshing", s.Output);
 
-            s.Run("tap " + Regex.Match(s.Output, @"\[(\d+)\] Free coffee with any breakfast").Groups[1].Value);
+            s.Run("tap " + s.Number("Free coffee with any breakfast"));
             Assert.Contains("[braze] LogContentCardClicked coupon-free-coffee", s.Output);
             Assert.Contains("=== modal CouponDetailPage ===", s.Output);
             Assert.Contains("30/06/2026", s.Output);

@@ -1,4 +1,3 @@
-using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using DrareVia.ViewModels;
 using Xamarin.Essentials;
@@ -8,9 +7,6 @@ namespace DrareVia.Tests
 {
     public class HomeTests
     {
-        /// <summary>The number the screen gives the element shown right after it.</summary>
-        static string Number(Session s, string shown) => Regex.Match(s.Output, @"\[(\d+)\] " + Regex.Escape(shown)).Groups[1].Value;
-
         [Fact]
         public void HomeShowsTheBalanceAndCardsAndEachCardOpensItsDetail()
         {
@@ -22,7 +18,7 @@ namespace DrareVia.Tests
             Assert.Contains("(image ic_lantalia_vip_club_header)", s.Output);
             Assert.Contains("<See the menu>", s.Output);
 
-            s.Run("tap " + Number(s, "(image https://example.com/cards/double-rewards.jpg)"));
+            s.Run("tap " + s.Number("(image https://example.com/cards/double-rewards.jpg)"));
             Assert.Contains("[braze] LogContentCardClicked home-double-rewards", s.Output);
             Assert.Contains("=== modal PromoDetailPage ===", s.Output);
             Assert.Contains("Members only.", s.Output);
@@ -37,7 +33,7 @@ namespace DrareVia.Tests
             s.Run("tap Close");
             Assert.Contains("=== HomeContentPage ===", s.Output);
 
-            s.Run("tap " + Number(s, "(image starburst)"));
+            s.Run("tap " + s.Number("(image starburst)"));
             Assert.Contains("=== ScanPage ===", s.Output);
             s.Run("tap Home", "tap Scan Barcode");
             Assert.Contains("=== ScanPage ===", s.Output);

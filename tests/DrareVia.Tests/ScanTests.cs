@@ -20,7 +20,7 @@ namespace DrareVia.Tests
             Assert.Contains("[brightness] sampled", s.Output);
             Assert.Contains("[brightness] set 100", s.Output);
 
-            s.Run("tap " + Regex.Match(s.Output, @"\[(\d+)\] Rewards").Groups[1].Value);
+            s.Run("tap " + s.Number("Rewards"));
             Assert.Contains("[clipboard] 6001000000029", s.Output);
             Assert.Contains("[banner] Successfully copied to clipboard", s.Output);
 

@@ -57,6 +57,9 @@ namespace DrareVia.Tests
         public string SignIn(string email, string password = "password") =>
             Run("tap Skip", "tap Sign in with email", "type 1 " + email, "type 2 " + password, "tap Login", "wait 2.5");
 
+        /// <summary>The number the screen gives the element shown right after it.</summary>
+        public string Number(string shown) => Regex.Match(Output, @"\[(\d+)\] " + Regex.Escape(shown)).Groups[1].Value;
+
         /// <summary>The code the loyalty service printed as e-mailed in the last output.</summary>
         public string MailedCode() => Regex.Match(Output, @"\[mail\].*?(\d{4,})").Groups[1].Value;
 
