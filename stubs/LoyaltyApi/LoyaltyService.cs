@@ -1,6 +1,7 @@
 // Stands in for the loyalty service that src/Services/DORREVIODataService.cs calls. It answers the requests that
 // client sends, on the paths it sends them ("//coupons" and the like included), from members, VIP records, stores,
-// transactions and coupons loaded from seed.json and held in memory. Codes it would e-mail are printed.
+// transactions and coupons loaded from seed.json and held in memory; given a data file (LOYALTY_DATA), it starts from
+// that file when it exists and writes its whole state there after each change. Codes it would e-mail are printed.
 using System.Globalization;
 using System.Security.Cryptography;
 using System.Text.Json;
@@ -13,9 +14,11 @@ public static class LoyaltyService
     // The app's own property names (PascalCase, "coupons", "code"), read case-insensitively.
     static readonly JsonSerializerOptions Json = new() { PropertyNameCaseInsensitive = true, PropertyNamingPolicy = null };
 
-    public static WebApplication Create(string url)
+    public static WebApplication Create(string url, string dataFile = null)
     {
-        var data = JsonSerializer.Deserialize<Data>(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "seed.json")), Json);
+        var start = dataFile != null && File.Exists(dataFile) ? dataFile : Path.Combine(AppContext.BaseDirectory, "seed.json");
+        var data = JsonSerializer.Deserialize<Data>(File.ReadAllText(start), Json);
+        var saved = dataFile == null ? null : JsonSerializer.Serialize(data, Json);
         var builder = WebApplication.CreateSlimBuilder();
         builder.WebHost.UseUrls(url);
         builder.Logging.SetMinimumLevel(LogLevel.Warning);
@@ -35,7 +38,15 @@ public static class LoyaltyService
                 req = await JsonSerializer.DeserializeAsync<Req>(ctx.Request.Body, Json) ?? req;
             (int status, object body) answer;
             lock (data)
+            {
                 answer = data.Answer(ctx.Request.Method + " " + ctx.Request.Path.Value, req, ctx.Request.Query);
+                var state = dataFile == null ? null : JsonSerializer.Serialize(data, Json);
+                if (state != saved)
+                {
+                    Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(dataFile)));
+                    File.WriteAllText(dataFile, saved = state);
+                }
+            }
             ctx.Response.StatusCode = answer.status;
             if (answer.body != null)
                 await ctx.Response.WriteAsJsonAsync(answer.body, Json);
@@ -77,7 +88,9 @@ public static class LoyaltyService
         public string FavStore { get; set; }
         public List<JsonObject> Transactions { get; set; } = new();
         public List<JsonObject> Coupons { get; set; } = new();
-        public string SocialToken, Code, ResetCode;
+        public string SocialToken { get; set; }
+        public string Code { get; set; }
+        public string ResetCode { get; set; }
     }
 
     class Vip
@@ -95,7 +108,8 @@ public static class LoyaltyService
         public List<Vip> Vips { get; set; }
         public List<JsonObject> Stores { get; set; }
         public Dictionary<string, JsonObject> SignupCodes { get; set; }
-        readonly Dictionary<string, Member> hashes = new();
+        // The account hashes handed out, each with its member's Id.
+        public Dictionary<string, string> Hashes { get; set; } = new();
 
         public (int, object) Answer(string route, Req r, IQueryCollection q) => route switch
         {
@@ -124,13 +138,15 @@ public static class LoyaltyService
         static double Points(Member m) => m.Transactions.Sum(t => (double)t["Points"]);
         static string Digits(int n) => string.Concat(Enumerable.Range(0, n).Select(_ => RandomNumberGenerator.GetInt32(10)));
 
+        Member OfHash(string hash) => hash != null && Hashes.TryGetValue(hash, out var id) ? Members.Find(m => m.Id == id) : null;
+
         (int, object) ByHash(string email, string hash, Func<Member, (int, object)> then) =>
-            hash != null && hashes.TryGetValue(hash, out var m) && Same(m.Email, email) ? then(m) : (401, null);
+            OfHash(hash) is Member m && Same(m.Email, email) ? then(m) : (401, null);
 
         string NewHash(Member m)
         {
             var hash = Convert.ToHexString(RandomNumberGenerator.GetBytes(16));
-            hashes[hash] = m;
+            Hashes[hash] = m.Id;
             return hash;
         }
 
@@ -284,7 +300,7 @@ public static class LoyaltyService
             return Ok(true);
         }
 
-        (int, object) Handoff(Req r) => r.RequestHash != null && hashes.TryGetValue(r.RequestHash, out var m) && m.Id == r.CustomerId
+        (int, object) Handoff(Req r) => OfHash(r.RequestHash) is Member m && m.Id == r.CustomerId
             ? Ok(new { code = Convert.ToHexString(RandomNumberGenerator.GetBytes(12)) })
             : (401, null);
 

@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Diagnostics.Tracing;
 using System.IO;
 using System.Net.Http;
 using System.Reflection;
@@ -22,8 +23,16 @@ namespace Handset
     sealed class UiThread : SynchronizationContext
     {
         static readonly Stopwatch Clock = Stopwatch.StartNew();
-        static int requests;
-        static long lastRequest;
+        static readonly Requests Http = new Requests();
+        static int requests, elsewhere;
+
+        // Set on the UI thread, so it flows into all the work the app starts from there: the app's code running
+        // on another thread (Task.Run, Task.Factory.StartNew, their continuations) is counted while it runs.
+        static readonly AsyncLocal<bool> AppWork = new AsyncLocal<bool>(change =>
+        {
+            if (change.ThreadContextChanged && Thread.CurrentThread.Name != "UI")
+                Interlocked.Add(ref elsewhere, change.CurrentValue ? 1 : -1);
+        });
 
         readonly object gate = new object();
         readonly Queue<Action> posted = new Queue<Action>();
@@ -36,16 +45,19 @@ namespace Handset
         public Action Frame;
         public Action<Exception> Crashed;
 
-        static UiThread()
+        /// <summary>HTTP requests in flight, from the request until its answer has been read: work to wait for.</summary>
+        sealed class Requests : EventListener
         {
-            // HTTP requests in flight count as work to wait for: their answers come back as posted work.
-            ActivitySource.AddActivityListener(new ActivityListener
+            protected override void OnEventSourceCreated(EventSource source)
             {
-                ShouldListenTo = source => source.Name == "System.Net.Http",
-                Sample = (ref ActivityCreationOptions<ActivityContext> _) => ActivitySamplingResult.PropagationData,
-                ActivityStarted = _ => Interlocked.Increment(ref requests),
-                ActivityStopped = _ => { Interlocked.Exchange(ref lastRequest, Clock.ElapsedMilliseconds); Interlocked.Decrement(ref requests); }
-            });
+                if (source.Name == "System.Net.Http") EnableEvents(source, EventLevel.Informational);
+            }
+
+            protected override void OnEventWritten(EventWrittenEventArgs e)
+            {
+                if (e.EventName == "RequestStart") Interlocked.Increment(ref requests);
+                else if (e.EventName == "RequestStop") Interlocked.Decrement(ref requests);
+            }
         }
 
         public UiThread()
@@ -90,13 +102,15 @@ namespace Handset
             error?.Throw();
         }
 
-        /// <summary>No work queued or running, no request in flight, no animation, for ms milliseconds.</summary>
+        /// <summary>No work queued or running, here or on the thread pool, no request in flight, no animation, for ms
+        /// milliseconds.</summary>
         public bool IsQuiet(int ms)
         {
             lock (gate)
             {
-                long last = Math.Max(lastWork, Interlocked.Read(ref lastRequest));
-                return posted.Count == 0 && !running && Volatile.Read(ref requests) == 0 && Frame == null && Clock.ElapsedMilliseconds - last >= ms;
+                if (posted.Count > 0 || running || Frame != null || Volatile.Read(ref requests) > 0 || Volatile.Read(ref elsewhere) > 0 || ThreadPool.PendingWorkItemCount > 0)
+                    lastWork = Clock.ElapsedMilliseconds;
+                return Clock.ElapsedMilliseconds - lastWork >= ms;
             }
         }
 
@@ -108,6 +122,7 @@ namespace Handset
         void Loop()
         {
             SetSynchronizationContext(this);
+            AppWork.Value = true;
             while (true)
             {
                 Action work;
