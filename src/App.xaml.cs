@@ -210,10 +210,14 @@ namespace DrareVia
 
                                 if (responseModel.VIP)
                                 {
-                                    // Only a true VIP flag is written; a false reply leaves any
-                                    // earlier stored value in place.
                                     await SecureStorage.SetAsync("VIP", responseModel.VIP.ToString());
                                     IsVIP = true;
+                                }
+                                else
+                                {
+                                    // A false reply replaces a VIP flag stored earlier.
+                                    await SecureStorage.SetAsync("VIP", responseModel.VIP.ToString());
+                                    IsVIP = false;
                                 }
 
                                 if (!string.IsNullOrEmpty(responseModel.MemberPlan))

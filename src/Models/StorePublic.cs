@@ -100,9 +100,9 @@ namespace DrareVia.Models
         public OpeningHour TodaysHours { get { return _todayHours; } set { _todayHours = value; } }
         public List<OpeningHour> OpeningHours { get { return _openingHours; } set { _openingHours = value; } }
         /// <summary>
-        /// Takes the first entry whose DayNumber equals today's DayOfWeek, where Sunday is 0.
-        /// Entries lacking either time are skipped, and no usable match gives an empty string. Only
-        /// the time of day is compared.
+        /// Takes the first entry whose DayNumber equals today's day in the store's time zone (the
+        /// device's when it has none), Monday 1 to Sunday 7. Entries lacking either time are
+        /// skipped, and no usable match gives an empty string. Only the time of day is compared.
         /// </summary>
         public string OpenNowText
         {
@@ -110,14 +110,15 @@ namespace DrareVia.Models
             {
                 if (OpeningHours != null)
                 {
-                    int weekday = (int)DateTime.Now.DayOfWeek;
+                    DateTime now = CurrentTimeLocal ?? DateTime.Now;
+                    int weekday = now.DayOfWeek == DayOfWeek.Sunday ? 7 : (int)now.DayOfWeek;
                     foreach (OpeningHour oh in OpeningHours)
                     {
                         if (oh.DayNumber == weekday)
                         {
                             if (oh.OpeningLocal != null && oh.ClosingLocal != null)
                             {
-                                if (TimeBetween(DateTime.Now, oh.OpeningLocal.Value.TimeOfDay, oh.ClosingLocal.Value.TimeOfDay))
+                                if (TimeBetween(now, oh.OpeningLocal.Value.TimeOfDay, oh.ClosingLocal.Value.TimeOfDay))
                                 {
                                     return "Open Now";
                                 }

@@ -55,9 +55,8 @@ namespace DrareVia.Pages
         async void Content_Clicked(object sender, EventArgs e)
         {
             var card = (sender as Views.Custom.PancakeView).BindingContext as Models.AppboyContentCard;
-            // card is dereferenced before its null check below, so a non-card BindingContext
-            // throws here.
-            if (card.IsRewardsBalanceCard)
+            // A non-card BindingContext gives null, which opens nothing.
+            if (card != null && card.IsRewardsBalanceCard)
             {
                 var host = Application.Current.MainPage as TabbedPage;
                 if (host != null)

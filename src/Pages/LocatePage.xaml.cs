@@ -136,15 +136,15 @@ namespace DrareVia.Pages
                         // nothing.
                         if (map.VisibleRegion.Radius.Kilometers < 50 || this.distanceCheckReset || Math.Round(this.startRadius) != Math.Round(map.VisibleRegion.Radius.Kilometers))
                         {
-                            // Within that, a pan must move the centre more than 15 km from the
-                            // last fetch centre, unless a reset or radius change forces it.
-                            // Example: a 10 km pan at the same zoom keeps the existing pins.
+                            // Within that, a pan must move the centre more than 15 km, or the
+                            // last fetch's radius when that is smaller, from the last fetch
+                            // centre, unless a reset or radius change forces it.
                             if (Location.CalculateDistance(
                                     map.VisibleRegion.Center.Latitude,
                                     map.VisibleRegion.Center.Longitude,
                                     this.startLat,
                                     this.startLng,
-                                    DistanceUnits.Kilometers) > 15 || this.distanceCheckReset || Math.Round(this.startRadius) != Math.Round(map.VisibleRegion.Radius.Kilometers))
+                                    DistanceUnits.Kilometers) > Math.Min(15, this.startRadius) || this.distanceCheckReset || Math.Round(this.startRadius) != Math.Round(map.VisibleRegion.Radius.Kilometers))
                             {
                                 // The new centre and radius are recorded before the await, so
                                 // VisibleRegion events raised while GetStores is running compare
@@ -173,11 +173,9 @@ namespace DrareVia.Pages
                                     }
 
                                     // Pins are keyed by StoreNumber, so a store already on the map
-                                    // is skipped when overlapping regions return it again.
-                                    // Latitude and Longitude are read with .Value, so a store
-                                    // without coordinates throws and the catch below abandons the
-                                    // rest of the batch.
-                                    if (!this._pins.ContainsKey(result.StoreNumber))
+                                    // is skipped when overlapping regions return it again, and so is
+                                    // a store without coordinates, which cannot be pinned.
+                                    if (!this._pins.ContainsKey(result.StoreNumber) && result.Latitude.HasValue && result.Longitude.HasValue)
                                     {
                                         this.map.CustomPins.Add(new CustomPin { Name = result.DisplayName, Position = new Position((double)result.Latitude.Value, (double)result.Longitude.Value) });
 
@@ -199,6 +197,9 @@ namespace DrareVia.Pages
                     }
                     catch (Exception exe)
                     {
+                        // A failed fetch leaves this region unfetched, so the next region change
+                        // fetches again.
+                        this.distanceCheckReset = true;
                     }
                 }
             }
@@ -399,10 +400,6 @@ namespace DrareVia.Pages
 
         private async void Locate_Clicked(object sender, EventArgs e)
         {
-            // findMe is not awaited, so it runs with the permission state before any request
-            // below; a grant from this tap only takes effect on the next tap.
-            this.findMe();
-
             try
             {
                 // Forces the next VisibleRegion change to refetch stores even if the map moves
@@ -419,13 +416,17 @@ namespace DrareVia.Pages
             catch (Exception exe)
             {
             }
+
+            // findMe runs after any request above, so a grant from this tap centres the map.
+            this.findMe();
         }
 
         private async void Share_Clicked(object sender, EventArgs e)
         {
-            // _vm.Store is used without a null check, so sharing before a store is selected throws
-            // here, outside the try.
-            var text = $"Check out this store! {this._vm.Store.StoreName}, {this._vm.Store.Address} and http://maps.google.com/maps?daddr={this._vm.Store.Latitude},{this._vm.Store.Longitude}";
+            // Nothing to share until a store has been selected.
+            if (this._vm.Store == null) return;
+            // The coordinates keep a decimal point whatever the device's locale.
+            var text = FormattableString.Invariant($"Check out this store! {this._vm.Store.StoreName}, {this._vm.Store.Address} and http://maps.google.com/maps?daddr={this._vm.Store.Latitude},{this._vm.Store.Longitude}");
             try
             {
                 await Share.RequestAsync(new ShareTextRequest
@@ -453,19 +454,20 @@ namespace DrareVia.Pages
                 return;
             }
 
-            if (!(test.BindingContext is LocateViewModel vm))
+            if (!(test.BindingContext is LocateViewModel vm) || vm.Store == null)
             {
                 return;
             }
 
             if (Device.RuntimePlatform == "iOS")
             {
-                // The address is interpolated into the query string as is, without URL encoding.
-                await Launcher.OpenAsync($"http://maps.apple.com/?addr=DrareVia&daddr={vm.Store.Address}");
+                // The address is escaped for the query string, so characters such as & and # stay
+                // part of it.
+                await Launcher.OpenAsync($"http://maps.apple.com/?addr=DrareVia&daddr={Uri.EscapeDataString(vm.Store.Address)}");
             }
             else if (Device.RuntimePlatform == "Android")
             {
-                await Launcher.OpenAsync($"http://maps.google.com/?DrareVia&daddr={vm.Store.Address}");
+                await Launcher.OpenAsync($"http://maps.google.com/?DrareVia&daddr={Uri.EscapeDataString(vm.Store.Address)}");
             }
         }
 

@@ -33,11 +33,12 @@ namespace DrareVia.Pages
 
         async void Option_Clicked(System.Object sender, System.EventArgs e)
         {
-            // When OpensInWebView is set the link opens externally without a null check and the
-            // page stays open; otherwise an empty link just closes the page.
+            // When OpensInWebView is set a link opens in the app's browser and the page stays
+            // open; otherwise an empty link just closes the page.
             if (_card.OpensInWebView)
             {
-                await Browser.OpenAsync(_card.LinkUrl, BrowserLaunchMode.External);
+                if (!string.IsNullOrEmpty(_card.LinkUrl))
+                    await Browser.OpenAsync(_card.LinkUrl, BrowserLaunchMode.SystemPreferred);
             }
             else
             {

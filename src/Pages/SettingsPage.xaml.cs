@@ -88,10 +88,10 @@ namespace DrareVia.Pages
                 // The popup goes up before any await so it covers the storage read and the network
                 // call; the pop at the end runs whether or not the try block throws.
                 await Navigation.PushPopupAsync(new LoadingPopup(), true);
-                string usrId = await SecureStorage.GetAsync("ID");
-                string hash = await SecureStorage.GetAsync("HASH");
                 try
                 {
+                    string usrId = await SecureStorage.GetAsync("ID");
+                    string hash = await SecureStorage.GetAsync("HASH");
                     var hondeoffCode = string.Empty;
                     // The hand-off code is cached in App.Handoff; it is fetched only when that is
                     // null or empty, and later taps reuse it.

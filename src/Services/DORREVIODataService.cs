@@ -148,8 +148,8 @@ namespace DrareVia.Services
         public async Task<List<CouponModel>> Coupons(string emailAddress, string accountHash, bool invalidate)
         {
             var client = new HttpClient();
-            // The base already ends in a slash, so this URL has a double slash; it is also the
-            // cache key, so any change makes existing entries unreachable.
+            // The base already ends in a slash, so this URL has a double slash; with the email it is
+            // also the cache key, so any change makes existing entries unreachable.
             var url = ApiBase + "/coupons";
             try
             {
@@ -157,8 +157,8 @@ namespace DrareVia.Services
                 {
                     // A cached list is returned only while it is under a minute old and the caller
                     // did not ask to invalidate.
-                    if (!Barrel.Current.IsExpired(key: url) && !invalidate)
-                        return Barrel.Current.Get<List<CouponModel>>(key: url);
+                    if (!Barrel.Current.IsExpired(key: url + emailAddress) && !invalidate)
+                        return Barrel.Current.Get<List<CouponModel>>(key: url + emailAddress);
                 }
             }
             catch (Exception)
@@ -179,9 +179,9 @@ namespace DrareVia.Services
                 {
                     lock (padlock)
                     {
-                        // Kept for one minute under one key that does not include the email, so a
-                        // different account inside that minute would get these coupons.
-                        Barrel.Current.Add<List<CouponModel>>(key: url, data: ret, expireIn: TimeSpan.FromMinutes(1));
+                        // Kept for one minute under a key that includes the email, so a different
+                        // account inside that minute asks the service for its own coupons.
+                        Barrel.Current.Add<List<CouponModel>>(key: url + emailAddress, data: ret, expireIn: TimeSpan.FromMinutes(1));
                     }
                 }
                 catch (Exception)
@@ -275,9 +275,9 @@ namespace DrareVia.Services
             // 51.507.
             lat = Math.Round(lat, 3);
             lng = Math.Round(lng, 3);
-            // The numbers are formatted with the current culture, so a comma decimal separator
-            // changes the query string.
-            var url = ApiBase + "stores/info/GetStores" + $"?radius={radius}&lat={lat}&lng={lng}";
+            // The numbers are formatted with the invariant culture, so the query string keeps a
+            // decimal point whatever the device's locale.
+            var url = ApiBase + "stores/info/GetStores" + FormattableString.Invariant($"?radius={radius}&lat={lat}&lng={lng}");
             lock (padlock)
                 Console.WriteLine("Stores");
             var response = await client.GetAsync(url);

@@ -129,9 +129,10 @@ namespace DrareVia.ViewModels
             set
             {
                 SetProperty(ref email, value);
-                // Raising LoginCommand lets bound controls re-evaluate whether the command can run
-                // once a field changes.
+                // Raising CanExecuteChanged lets bound controls re-evaluate whether the command can
+                // run once a field changes.
                 OnPropertyChanged(nameof(LoginCommand));
+                ((Command)LoginCommand).ChangeCanExecute();
                 OnPropertyChanged(nameof(IsEnabled));
             }
         }
@@ -142,6 +143,7 @@ namespace DrareVia.ViewModels
             get => password;
             set { SetProperty(ref password, value);
                 OnPropertyChanged(nameof(LoginCommand));
+                ((Command)LoginCommand).ChangeCanExecute();
                 OnPropertyChanged(nameof(IsEnabled));
             }
         }

@@ -70,12 +70,15 @@ namespace DrareVia.ViewModels
             decimal bal;
             if (decimal.TryParse(wallet, out bal))
             {
-                // A parsed balance of zero or less leaves _walletUsed unchanged, so a flag set
-                // true by an earlier refresh stays true.
+                // A parsed balance of zero or less clears a flag set by an earlier refresh.
                 if (bal > decimal.Zero)
                 {
                     _walletUsed = true;
                     _walletBalance = String.Format("{0:N}", bal);
+                }
+                else
+                {
+                    _walletUsed = false;
                 }
             }
             else

@@ -57,7 +57,7 @@ namespace DrareVia.ViewModels
                         await SecureStorage.SetAsync("LastName", lm.LastName);
                         await SecureStorage.SetAsync("Barcode", lm.AccountNumber);
                         await SecureStorage.SetAsync("VIP", lm.VIP.ToString());
-                        await SecureStorage.SetAsync("VIPNumber", lm.VIPNumber.ToString());
+                        await SecureStorage.SetAsync("VIPNumber", lm.VIPNumber == null ? "" : lm.VIPNumber);
                         await SecureStorage.SetAsync("WALLET", lm.WalletBalance.ToString());
                         await SecureStorage.SetAsync("POINTS",lm.CurrentPointsBalance.ToString());
                         await SecureStorage.SetAsync("HASH", lm.AccountHash);

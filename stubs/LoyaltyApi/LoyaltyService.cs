@@ -328,7 +328,7 @@ public static class LoyaltyService
         }
 
         // The store as StorePublic reads it: the seed's "Hours" (Sunday first, "HH:mm-HH:mm" or "" when closed) become
-        // this week's OpeningHours (Monday first, DayNumber as DayOfWeek), TodaysHours and Open, in the store's time zone.
+        // this week's OpeningHours (DayNumber Monday 1 to Sunday 7), TodaysHours and Open, in the store's time zone.
         static JsonObject WithHours(JsonObject seed)
         {
             var store = (JsonObject)seed.DeepClone();
@@ -345,7 +345,7 @@ public static class LoyaltyService
                 var text = (string)hours[(int)date.DayOfWeek];
                 var day = new JsonObject
                 {
-                    ["DayNumber"] = (int)date.DayOfWeek, ["DayName"] = date.DayOfWeek.ToString(), ["Closed"] = string.IsNullOrEmpty(text),
+                    ["DayNumber"] = i + 1, ["DayName"] = date.DayOfWeek.ToString(), ["Closed"] = string.IsNullOrEmpty(text),
                     ["DisplayHours"] = "Closed"
                 };
                 if (!string.IsNullOrEmpty(text))

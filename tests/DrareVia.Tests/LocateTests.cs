@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
@@ -35,7 +36,7 @@ namespace DrareVia.Tests
             s.Run("tap Share");
             Assert.Contains("[share] DrareVia South Bank: Check out this store! DrareVia South Bank, 45 Grey Street", s.Output);
             s.Run("tap Directions");
-            Assert.Contains("[open] http://maps.google.com/?DrareVia&daddr=45 Grey Street, South Brisbane, QLD, 4101", s.Output);
+            Assert.Contains("[open] http://maps.google.com/?DrareVia&daddr=45%20Grey%20Street%2C%20South%20Brisbane%2C%20QLD%2C%204101", s.Output);
             s.Run("tap Call");
             Assert.Contains("[dial] 07 3000 4003", s.Output);
 
@@ -49,6 +50,25 @@ namespace DrareVia.Tests
 
             s.Run("map -27.3856 153.031 3");
             Assert.Equal(1, Pins(s, "Chermside"));
+        }
+
+        [Fact]
+        public void UnderACommaLocaleTheStoresAreFoundAndSharedWithTheirCoordinates()
+        {
+            using var s = new Session();
+            s.SignIn("sam@example.com");
+            try
+            {
+                CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("de-DE");
+                s.Run("tap Locate");
+                Assert.Equal(1, Pins(s, "South Bank"));
+                s.Run("tap South Bank", "tap Share");
+                Assert.Contains("daddr=-27.4766,153.0198", s.Output);
+            }
+            finally
+            {
+                CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture;
+            }
         }
 
         [Fact]
@@ -129,7 +149,7 @@ namespace DrareVia.Tests
             s.Run("tap Skip", "tap Find a Store");
             Assert.Contains("=== modal LocatePage ===", s.Output);
             s.Run("tap Kangaroo Point", "tap Directions");
-            Assert.Contains("[open] http://maps.apple.com/?addr=DrareVia&daddr=130 Main Street", s.Output);
+            Assert.Contains("[open] http://maps.apple.com/?addr=DrareVia&daddr=130%20Main%20Street", s.Output);
             s.Run("tap Call");
             Assert.DoesNotContain("[dial]", s.Output);
             Assert.DoesNotContain("crashed", s.Output);

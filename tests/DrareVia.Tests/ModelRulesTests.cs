@@ -25,9 +25,10 @@ namespace DrareVia.Tests
         public void OpenNowTextReadsTodaysHoursAcrossMidnight()
         {
             var now = DateTime.Now;
+            var day = now.DayOfWeek == DayOfWeek.Sunday ? 7 : (int)now.DayOfWeek;
             OpeningHour Today(TimeSpan open, TimeSpan close) => new OpeningHour
             {
-                DayNumber = (int)now.DayOfWeek,
+                DayNumber = day,
                 OpeningLocal = now.Date + open,
                 ClosingLocal = now.Date + close,
             };
@@ -46,8 +47,8 @@ namespace DrareVia.Tests
             // Another day's hours, or hours without times, give no text.
             store.OpeningHours = new List<OpeningHour>
             {
-                new OpeningHour { DayNumber = ((int)now.DayOfWeek + 1) % 7, OpeningLocal = now.Date, ClosingLocal = now.Date.AddHours(23) },
-                new OpeningHour { DayNumber = (int)now.DayOfWeek },
+                new OpeningHour { DayNumber = day % 7 + 1, OpeningLocal = now.Date, ClosingLocal = now.Date.AddHours(23) },
+                new OpeningHour { DayNumber = day },
             };
             Assert.Equal(string.Empty, store.OpenNowText);
         }

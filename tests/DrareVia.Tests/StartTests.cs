@@ -1,4 +1,5 @@
 using System;
+using Xamarin.Forms;
 using Xunit;
 
 namespace DrareVia.Tests
@@ -14,11 +15,15 @@ namespace DrareVia.Tests
                 Assert.Contains("=== AppTour ===", session.Output);
                 Assert.Contains("<Skip>", session.Output);
 
-                session.Run("tap Skip");
+                session.Run("scroll 1 3", "tap Skip");
                 Assert.Contains("=== LoginSelectionPage ===", session.Output);
                 Assert.Contains("<Sign in with email>", session.Output);
                 Assert.Contains("Register here", session.Output);
                 Assert.DoesNotContain("Find a Store", session.Output);
+
+                // Skip has opened the login choice, so reaching the last tile opens no second one.
+                session.Run("wait 3");
+                Assert.Equal(2, Application.Current.MainPage.Navigation.NavigationStack.Count);
 
                 session.SignIn("sam@example.com");
                 storage = Environment.GetEnvironmentVariable("DEVICE_DATA");

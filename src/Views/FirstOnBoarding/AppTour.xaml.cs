@@ -57,10 +57,11 @@ namespace DrareVia.Views.FirstOnBoarding
             // automatically.
             if (e.CurrentPosition == tiles.Count - 1)
             {
-                // Reaching the last slide waits 2000 ms before opening the login choice. The
-                // handler does not check whether the user swiped away during the wait, so the
-                // login page opens anyway.
+                // Reaching the last slide waits 2000 ms before opening the login choice, unless
+                // the tour is no longer on top by then (Skip, or an earlier arrival, opened it).
+                // The handler does not check whether the user swiped away during the wait.
                 await Task.Delay(2000);
+                if (Navigation.NavigationStack[Navigation.NavigationStack.Count - 1] != this) return;
                 await Navigation.PushAsync(new LoginSelectionPage());
             } 
         }
