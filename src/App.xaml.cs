@@ -208,17 +208,10 @@ namespace DrareVia
                                     await SecureStorage.SetAsync("VIPNumber", responseModel.VIPNumber);
                                 }
 
-                                if (responseModel.VIP)
-                                {
-                                    await SecureStorage.SetAsync("VIP", responseModel.VIP.ToString());
-                                    IsVIP = true;
-                                }
-                                else
-                                {
-                                    // A false reply replaces a VIP flag stored earlier.
-                                    await SecureStorage.SetAsync("VIP", responseModel.VIP.ToString());
-                                    IsVIP = false;
-                                }
+                                // The stored flag follows the reply either way, so a false reply
+                                // replaces a VIP flag stored earlier.
+                                await SecureStorage.SetAsync("VIP", responseModel.VIP.ToString());
+                                IsVIP = responseModel.VIP;
 
                                 if (!string.IsNullOrEmpty(responseModel.MemberPlan))
                                 {
