@@ -160,9 +160,9 @@ namespace DrareVia
                         string portalUrl = "https://accounts.loyalty-portal.example/Login/FromApp?id=";
 
                         var hash = await SecureStorage.GetAsync("HASH");
-                        var iid = await SecureStorage.GetAsync("ID");
+                        var userId = await SecureStorage.GetAsync("ID");
 
-                        var portalHandOffResponse = await DependencyService.Get<IMDKLDataService>().PortalHandOff(iid, hash);
+                        var portalHandOffResponse = await DependencyService.Get<IMDKLDataService>().PortalHandOff(userId, hash);
                         Handoff = portalHandOffResponse.code;
 
                         string couponCode = string.Empty;

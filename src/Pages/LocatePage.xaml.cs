@@ -372,11 +372,11 @@ namespace DrareVia.Pages
 
             if (pin != null)
             {
-                var b = pin.BindingContext as Models.StorePublic;
+                var store = pin.BindingContext as Models.StorePublic;
 
-                if (b != null)
+                if (store != null)
                 {
-                    this._vm.Store = b;
+                    this._vm.Store = store;
                     this.Expand();
                 }
             }
@@ -449,12 +449,12 @@ namespace DrareVia.Pages
         {
             // The store is read from the tapped StackLayout's binding context rather than _vm, so
             // the handler relies on the layout inheriting the page's LocateViewModel.
-            if (!(sender is StackLayout test))
+            if (!(sender is StackLayout layout))
             {
                 return;
             }
 
-            if (!(test.BindingContext is LocateViewModel vm) || vm.Store == null)
+            if (!(layout.BindingContext is LocateViewModel vm) || vm.Store == null)
             {
                 return;
             }
@@ -473,12 +473,12 @@ namespace DrareVia.Pages
 
         private void Call_Clicked(object sender, EventArgs e)
         {
-            if (!(sender is StackLayout test))
+            if (!(sender is StackLayout layout))
             {
                 return;
             }
 
-            if (!(test.BindingContext is LocateViewModel vm))
+            if (!(layout.BindingContext is LocateViewModel vm))
             {
                 return;
             }

@@ -92,17 +92,17 @@ namespace DrareVia.Pages
                 {
                     string usrId = await SecureStorage.GetAsync("ID");
                     string hash = await SecureStorage.GetAsync("HASH");
-                    var hondeoffCode = string.Empty;
+                    var handoffCode = string.Empty;
                     // The hand-off code is cached in App.Handoff; it is fetched only when that is
                     // null or empty, and later taps reuse it.
                     if (string.IsNullOrEmpty(App.Handoff))
                     {
                         var response = await DependencyService.Get<IMDKLDataService>().PortalHandOff(usrId, hash);
-                        App.Handoff = hondeoffCode = response.code;
+                        App.Handoff = handoffCode = response.code;
                     }
                     else
                     {
-                        hondeoffCode = App.Handoff;
+                        handoffCode = App.Handoff;
                     }
 
                     // The redirect goes after the code, e.g. code "abc" with "VIP Portal" opens
@@ -126,7 +126,7 @@ namespace DrareVia.Pages
                     }
 
                     // The code is concatenated without URL escaping.
-                    await Browser.OpenAsync(url + hondeoffCode + redirect, BrowserLaunchMode.External);
+                    await Browser.OpenAsync(url + handoffCode + redirect, BrowserLaunchMode.External);
                 }
                 catch (Exception)
                 {

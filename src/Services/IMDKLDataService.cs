@@ -17,14 +17,14 @@ namespace DrareVia.Services
 
         Task<LoginModel> ResendVerify(string emailAddress);
 
-        Task<LoginModel> Verify(string emailaddres, string code);
+        Task<LoginModel> Verify(string emailAddress, string code);
 
         Task<LoginModel> MaskedVerify(string emailAddress, string maskedEmailAddress, string accountHash, string vipNumber);
 
         /// <summary>
-        /// Keyed by userId and accountHash, unlike the email-and-hash calls that follow.
+        /// Takes the email and hash as the calls that follow do; invalidate skips the cached list.
         /// </summary>
-        Task<List<CouponModel>> Coupons(string userId, string accountHash, bool invalidate);
+        Task<List<CouponModel>> Coupons(string emailAddress, string accountHash, bool invalidate);
 
         Task<HandoffModel> PortalHandOff(string userId, string hash);
 

@@ -49,10 +49,10 @@ namespace DrareVia.ViewModels
         public async Task Refresh()
         {
             _barcode = await SecureStorage.GetAsync("Barcode");
-            var pints = await SecureStorage.GetAsync("POINTS");
+            var storedPoints = await SecureStorage.GetAsync("POINTS");
 
             decimal points;
-            if (decimal.TryParse(pints, out points))
+            if (decimal.TryParse(storedPoints, out points))
             {
                 // Each point is worth 0.10, so 250 points display as "25.00"; the N format adds
                 // group separators and two decimals in the current culture.

@@ -114,9 +114,9 @@ namespace DrareVia.ViewModels
                                         App.EmailAddress = result.EmailAddress;
                                         App.CurrentReqestHash = result.AccountHash;
 
-                                        var appb = DependencyService.Get<IAppboyPlatformDelegate>();
-                                        appb.ChangeUser(result.Id);
-                                        appb.SetUserDetails(result.EmailAddress, result.FirstName, result.LastName);
+                                        var appboy = DependencyService.Get<IAppboyPlatformDelegate>();
+                                        appboy.ChangeUser(result.Id);
+                                        appboy.SetUserDetails(result.EmailAddress, result.FirstName, result.LastName);
                                     }
                                     _finishedLogin(result);
                                 }

@@ -22,25 +22,25 @@ namespace DrareVia.Views.Register
         {
             InitializeComponent();
 
-            var e = BindingContext as VIPIssueFoundViewModel;
-            e.Init(lm);
+            var vm = BindingContext as VIPIssueFoundViewModel;
+            vm.Init(lm);
             // Send start and end actions show and remove a loading popup, so every start needs a
             // matching end.
-            e.RegisterStartSendAction(async () =>
+            vm.RegisterStartSendAction(async () =>
             {
                 await Navigation.PushPopupAsync(new LoadingPopup());
             });
-            e.RegisterEndSendAction(async () =>
+            vm.RegisterEndSendAction(async () =>
             {
                 await Navigation.PopPopupAsync();
             });
-            e.RegisterKeepAction(async () =>
+            vm.RegisterKeepAction(async () =>
             {
                 // Keeping the address sends verification to the existing email from the login
                 // model.
                 await Navigation.PushAsync(new RegisterVerificationPage(lm.EmailAddress, "", false));
             });
-            e.RegisterUpdateAction(async () =>
+            vm.RegisterUpdateAction(async () =>
             {
                 await Navigation.PushAsync(new VIPEmailUpdatePage(lm));
             });
