@@ -62,11 +62,9 @@ namespace DrareVia
             string email = await SecureStorage.GetAsync("Email");
             EmailAddress = email;
 
-            string firstName = await SecureStorage.GetAsync("FirstName");
-            FirstName = firstName;
+            FirstName = await SecureStorage.GetAsync("FirstName");
 
-            string requestHash = await SecureStorage.GetAsync("HASH");
-            CurrentReqestHash = requestHash;
+            CurrentReqestHash = await SecureStorage.GetAsync("HASH");
 
             string isVIP = await SecureStorage.GetAsync("VIP");
 
@@ -75,9 +73,7 @@ namespace DrareVia
             if (isVIP != null)
             {
                 // Matches what bool.ToString writes ("True"), compared without regard to case.
-                var isVIPBool = isVIP.ToLower() == "true";
-
-                IsVIP = isVIPBool;
+                IsVIP = isVIP.ToLower() == "true";
             }
             else
             {
@@ -92,13 +88,11 @@ namespace DrareVia
                 // without waiting for that read.
                 this.MainPage = new MainPage();
                 var userId = await SecureStorage.GetAsync("ID");
-                var eventbridge = DependencyService.Get<IAppboyPlatformDelegate>();
-                eventbridge.ChangeUser(userId);
+                DependencyService.Get<IAppboyPlatformDelegate>().ChangeUser(userId);
             }
             else
             {
-                var firstTimeCarousel = new SignInNavigationPage(new Views.FirstOnBoarding.AppTour());
-                this.MainPage = firstTimeCarousel;
+                this.MainPage = new SignInNavigationPage(new Views.FirstOnBoarding.AppTour());
             }
         }
 

@@ -85,8 +85,7 @@ namespace DrareVia.Models
                 if (string.IsNullOrEmpty(TimeZone)) { return null; }
                 try
                 {
-                    DateTime? currentLocal = TimeZoneInfo.ConvertTimeFromUtc(DateTime.UtcNow, TimeZoneInfo.FindSystemTimeZoneById(TimeZone));
-                    return currentLocal;
+                    return TimeZoneInfo.ConvertTimeFromUtc(DateTime.UtcNow, TimeZoneInfo.FindSystemTimeZoneById(TimeZone));
                 }
                 catch
                 {

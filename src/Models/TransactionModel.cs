@@ -40,10 +40,8 @@ namespace DrareVia.Models
         {
             get
             {
-                DateTime trans = TransactionDate;
-                trans = trans.AddHours(10);
                 // Always day-first, whatever the device culture.
-                return trans.ToString("dd/MM/yyyy");
+                return TransactionDate.AddHours(10).ToString("dd/MM/yyyy");
             }
         }
     }

@@ -48,8 +48,7 @@ namespace DrareVia.Pages
             {
                 // Index 1 is assumed to be the scanning tab, so reordering the tabs changes where
                 // this lands.
-                var currentPage = tabbedPage.Children[1];
-                tabbedPage.CurrentPage = currentPage;
+                tabbedPage.CurrentPage = tabbedPage.Children[1];
             }
         }
     }

@@ -32,7 +32,7 @@ namespace DrareVia.Pages
 
             // The task is not awaited, so a failure in BalanceUpdate is never observed here and it
             // can still be running while UpdateBalanceValue below completes.
-            var updateBalance = Task.Factory.StartNew(async () =>
+            Task.Factory.StartNew(async () =>
             {
                 await vm.BalanceUpdate();
             });

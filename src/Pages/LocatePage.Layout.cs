@@ -52,7 +52,7 @@ namespace DrareVia.Pages
 			var headerHeight = new OnPlatform<double>();
 			headerHeight.Platforms.Add(new On { Platform = new List<string> { Device.Android }, Value = "30" });
 			headerHeight.Platforms.Add(new On { Platform = new List<string> { Device.iOS }, Value = "30" });
-			headerImage.HeightRequest = (double)headerHeight;
+			headerImage.HeightRequest = headerHeight;
 			titleView.Children.Add(headerImage);
 			NavigationPage.SetTitleView(this, titleView);
 

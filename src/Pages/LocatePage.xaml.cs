@@ -272,7 +272,6 @@ namespace DrareVia.Pages
 
         private void TapGestureRecognizer_Tapped(object sender, EventArgs e)
         {
-            var info = DeviceDisplay.MainDisplayInfo;
             // Nothing to show until a store has been selected, so the tap is ignored.
             if (this._vm.Store == null) return;
             // A height of 120 is also treated as collapsed.

@@ -20,7 +20,7 @@ namespace DrareVia.Views.Register
             // No back button or bar, so the member cannot return to registration.
             NavigationPage.SetHasBackButton(this, false);
             NavigationPage.SetHasNavigationBar(this, false);
-            (this.BindingContext as WelcomeUserViewModel).RegisterAction(async () =>
+            _vm.RegisterAction(async () =>
             {
                 Application.Current.MainPage = new MainPage();
             });
